@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class BloodEmitter : MonoBehaviour {
+    public ParticleEmitter[] emitters;
+
+    /// <summary>
+    /// Each call spawns a new child copy per emitter, so copies accumulate unless destroyed
+    /// elsewhere.
+    /// </summary>
+    public void Emit() {
+        foreach (ParticleEmitter a in emitters)
+        {
+            ParticleEmitter newEmitter = (ParticleEmitter)Instantiate(a, transform, false);
+            newEmitter.Emit();
+        }
+    }
+}
