@@ -1,0 +1,1 @@
+public enum StanceType { None, Upper, Normal, Lower }
