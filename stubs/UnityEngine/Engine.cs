@@ -106,7 +106,7 @@ namespace UnityEngine
 
 		static bool IsSerialized(FieldInfo f)
 		{
-			return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
+			return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false)
 				&& (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
 				&& !(f.FieldType.IsArray && f.FieldType.GetElementType().IsArray)
 				&& !typeof(Delegate).IsAssignableFrom(f.FieldType);
