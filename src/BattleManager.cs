@@ -229,6 +229,9 @@ public class BattleManager : MonoBehaviour {
     }
 
     public void AfterTutorial() {
+        tutorialPanel.SetActive(false);
+        Time.timeScale = 1;
+        PlayerPrefs.SetInt("NeedTutorial", 0);
         alertFight.SetActive(true);
     }
 

@@ -160,7 +160,7 @@ public class MainManager : MonoBehaviour {
 		var fMgrInst = FightersManager.Instance;
 		do {
 			enemyId = Random.Range (0, fMgrInst.fightersBase.Length);
-		} while (enemyId == fMgrInst.selectedFighter && fMgrInst.fightersBase.Length > 1);
+		} while (enemyId == fMgrInst.selectedFighter);
 		fMgrInst.MakeEnemy (enemyId);
 	}
 
