@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,15 +16,8 @@ public static class Game
 {
 	public static StringWriter Log = new StringWriter();
 
-	public static string Cloud
-	{
-		get
-		{
-			for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-				if (Directory.Exists(Path.Combine(dir.FullName, "stubs", "cloud"))) return Path.Combine(dir.FullName, "stubs", "cloud");
-			throw new DirectoryNotFoundException("stubs/cloud");
-		}
-	}
+	public static string Cloud { get { return Path.Combine(Path.GetDirectoryName(SourceFile()), "..", "stubs", "cloud"); } }
+	static string SourceFile([CallerFilePath] string path = null) { return path; }
 
 	public static string NewPrefsFile() { return Path.Combine(Path.GetTempPath(), "swordfight-test-" + Guid.NewGuid() + ".prefs"); }
 
