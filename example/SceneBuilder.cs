@@ -282,7 +282,7 @@ public static class SceneBuilder
 		cheats.btnsCheat = new[] { Btn("CheatMoney", cheats.transform, cheats.CheatMoney).gameObject, Btn("CheatReset", cheats.transform, cheats.CheatReset).gameObject };
 		var showHide = Add<ShowHide>("ShowHide", ui);
 		showHide.menu = new[] { mm };
-		(showHide.btn1, showHide.btn2, showHide.btnY, showHide.btnX) = (reward.gameObject, swapper.gameObject, cheats.btnsCheat[0], cheats.btnsCheat[1]);
+		(showHide.btn1, showHide.btn2, showHide.btnY, showHide.btnX) = (toFighters.gameObject, rate.gameObject, cheats.btnsCheat[0], cheats.btnsCheat[1]);
 		var shop = Add<LANRIDORCharactersShop>("CharactersShop", mm.transform);
 		Obj("ShopTitle", shop.transform, typeof(Text), typeof(LANRIDORTextLocalizator)).GetComponent<LANRIDORTextLocalizator>().TextKey = "shop_title";
 		shop.content = Obj("Content", shop.transform).transform;
