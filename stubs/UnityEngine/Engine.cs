@@ -262,6 +262,7 @@ namespace UnityEngine
 
 		internal static void LoadScene(int index)
 		{
+			foreach (var go in roots.ToList()) ChangeHierarchy(go, () => go.active = false);
 			foreach (var go in roots.ToList()) DestroyNow(go);
 			pendingDestroy.Clear();
 			all.Clear();
