@@ -8,20 +8,6 @@ using Xunit;
 
 public class AdsShopTests
 {
-	static string Book(params string[] edits)
-	{
-		var root = Path.Combine(Path.GetTempPath(), "swordfight-books-" + Guid.NewGuid());
-		foreach (var file in Directory.GetFiles(Game.Cloud, "*.csv", SearchOption.AllDirectories))
-		{
-			var copy = Path.Combine(root, Path.GetRelativePath(Game.Cloud, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(copy));
-			var text = File.ReadAllText(file);
-			for (int i = 0; i < edits.Length; i += 2) text = text.Replace(edits[i], edits[i + 1]);
-			File.WriteAllText(copy, text);
-		}
-		return root;
-	}
-
 	static string SavedGame(int money = 0)
 	{
 		var file = Game.NewPrefsFile();
@@ -43,7 +29,7 @@ public class AdsShopTests
 	[Fact]
 	public void RewardButtonShowsTheAdThenPaysTheTableReward()
 	{
-		Game.Start(Book("rewardMoney,150", "rewardMoney,175"), SavedGame());
+		Game.Start(Game.Books("rewardMoney,150", "rewardMoney,175"), SavedGame());
 		Assert.True(Game.Click("Reward"));
 		Assert.True(Game.Shown("RewardLoading"));
 
@@ -79,11 +65,11 @@ public class AdsShopTests
 	[Fact]
 	public void CrosspromoAndVideoButtonsFollowTheBundleRow()
 	{
-		Game.Start(Book("com.example.othergame,0,0", "com.example.othergame,1,1", "com.example.swordfight,1,1", "com.example.swordfight,0,1"));
+		Game.Start(Game.Books("com.example.othergame,0,0", "com.example.othergame,1,1", "com.example.swordfight,1,1", "com.example.swordfight,0,1"));
 		Assert.True(Game.Shown("Crosspromo"));
 		Assert.False(Game.Shown("Youtube"));
 
-		Game.Start(Book("com.example.swordfight,1,1", "com.example.another,1,1"));
+		Game.Start(Game.Books("com.example.swordfight,1,1", "com.example.another,1,1"));
 		Assert.False(Game.Shown("Crosspromo"));
 		Assert.False(Game.Shown("Youtube"));
 	}
@@ -116,7 +102,7 @@ public class AdsShopTests
 	[Fact]
 	public void SkillLookupsAnswerFromTheSkillsSheet()
 	{
-		Game.Start(Book("speed,5,6,7,8,9,10", "speed,4,11,12,13,14,15"));
+		Game.Start(Game.Books("speed,5,6,7,8,9,10", "speed,4,11,12,13,14,15"));
 		var shop = LANRIDORShopBalance.Instance;
 		Assert.Equal(new[] { 4, 12, 15, 0, 0 }, new[] { shop.GetSkillValue("speed", 0), shop.GetSkillValue("speed", 2), shop.GetSkillValue("speed", 5), shop.GetSkillValue("speed", 6), shop.GetSkillValue("nope", 1) });
 		Assert.Equal(new[] { 11, 15, 0, 0 }, new[] { shop.GetSkillCost("speed", 0), shop.GetSkillCost("speed", 4), shop.GetSkillCost("speed", 5), shop.GetSkillCost("nope", 0) });
@@ -146,7 +132,7 @@ public class AdsShopTests
 	[Fact]
 	public void LocalizedTextsTakeTheVariablesValues()
 	{
-		var book = Book("shop_title,Characters (%MONEY% gold)", "shop_title,%MONEY% gold %NOPE%", "%MONEY%,0", "%MONEY%,300");
+		var book = Game.Books("shop_title,Characters (%MONEY% gold)", "shop_title,%MONEY% gold %NOPE%", "%MONEY%,0", "%MONEY%,300");
 		Game.Start(book, SavedGame());
 		Assert.Equal("300 gold %NOPE%", Game.Text("ShopTitle"));
 

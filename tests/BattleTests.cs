@@ -13,13 +13,7 @@ public class BattleTests
 
 	static string Cloud(string values, string ai)
 	{
-		var dir = Path.Combine(Path.GetTempPath(), "swordfight-battle-" + Guid.NewGuid());
-		foreach (var f in Directory.GetFiles(Game.Cloud, "*", SearchOption.AllDirectories))
-		{
-			var to = Path.Combine(dir, Path.GetRelativePath(Game.Cloud, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		var dir = Game.Books();
 		var rows = (Flat + ";" + values).Split(';');
 		var sheet = Path.Combine(dir, "ads_book", "resource_setup.csv");
 		File.WriteAllLines(sheet, File.ReadAllLines(sheet).Select(l => rows.LastOrDefault(r => r.Split(',')[0] == l.Split(',')[0]) ?? l));

@@ -19,6 +19,21 @@ public static class Game
 	public static string Cloud { get { return Path.Combine(Path.GetDirectoryName(SourceFile()), "..", "stubs", "cloud"); } }
 	static string SourceFile([CallerFilePath] string path = null) { return path; }
 
+	/// <summary>A copy of the books in a temp folder, each (old, new) pair of edits replaced in every sheet.</summary>
+	public static string Books(params string[] edits)
+	{
+		var root = Path.Combine(Path.GetTempPath(), "swordfight-books-" + Guid.NewGuid());
+		foreach (var file in Directory.GetFiles(Cloud, "*.csv", SearchOption.AllDirectories))
+		{
+			var copy = Path.Combine(root, Path.GetRelativePath(Cloud, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			var text = File.ReadAllText(file);
+			for (int i = 0; i < edits.Length; i += 2) text = text.Replace(edits[i], edits[i + 1]);
+			File.WriteAllText(copy, text);
+		}
+		return root;
+	}
+
 	public static string NewPrefsFile() { return Path.Combine(Path.GetTempPath(), "swordfight-test-" + Guid.NewGuid() + ".prefs"); }
 
 	static void ResetStatic(Type type, string field, object value = null)

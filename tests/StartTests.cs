@@ -10,20 +10,6 @@ using Xunit;
 
 public class StartTests
 {
-	static string Book(params string[] edits)
-	{
-		var root = Path.Combine(Path.GetTempPath(), "swordfight-books-" + Guid.NewGuid());
-		foreach (var file in Directory.GetFiles(Game.Cloud, "*.csv", SearchOption.AllDirectories))
-		{
-			var copy = Path.Combine(root, Path.GetRelativePath(Game.Cloud, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(copy));
-			var text = File.ReadAllText(file);
-			for (int i = 0; i < edits.Length; i += 2) text = text.Replace(edits[i], edits[i + 1]);
-			File.WriteAllText(copy, text);
-		}
-		return root;
-	}
-
 	[Fact]
 	public void StartShowsLoadingThenLoadsBothBooksAndTheFirstFighter()
 	{
@@ -41,7 +27,7 @@ public class StartTests
 	[Fact]
 	public void EveryTableOfTheBookIsInForceAfterLoading()
 	{
-		Game.Start(Book(
+		Game.Start(Game.Books(
 			"pause,3,0,0", "pause,4,1.5,0",
 			"knight,Knight,", "knight,Paladin,",
 			"%MONEY%,0", "%MONEY%,42",
