@@ -100,7 +100,13 @@ namespace UnityEngine
 					if (c is Behaviour b && b.live) Disable(b);
 					if (c is MonoBehaviour mb) mb.StopAllCoroutines();
 				}
-			foreach (var g in Subtree(go).Where(g => g.activeInHierarchy && !before.Contains(g)).ToList())
+			ActivateAll(Subtree(go).Where(g => !before.Contains(g)));
+		}
+
+		/// <summary>Awake and OnEnable for the components of those objects that are active in the scene.</summary>
+		static void ActivateAll(IEnumerable<GameObject> objects)
+		{
+			foreach (var g in objects.Where(g => g.activeInHierarchy).ToList())
 				foreach (var c in g.components.ToList()) Activate(c);
 		}
 
@@ -201,7 +207,8 @@ namespace UnityEngine
 			var map = new Dictionary<Object, Object>();
 			var pos = source.tr.position;
 			var rot = source.tr.rotation;
-			var root = CloneTree(source, null, map);
+			var root = CloneTree(source, parent, map);
+			if (parent == null) roots.Add(root);
 			root.name = source.name + "(Clone)";
 			foreach (var pair in map.ToList())
 				if (pair.Key is Component c)
@@ -210,19 +217,12 @@ namespace UnityEngine
 					if (c is Behaviour b) ((Behaviour)pair.Value).isEnabled = b.isEnabled;
 					if (c is RectTransform r) ((RectTransform)pair.Value).sizeDelta = r.sizeDelta;
 				}
-			var wasLoading = loading;
-			loading = true;
-			root.tr.SetParent(parent, false);
-			loading = wasLoading;
-			if (parent == null && !roots.Contains(root)) roots.Add(root);
 			if (worldPositionStays)
 			{
 				root.tr.position = pos;
 				root.tr.rotation = rot;
 			}
-			if (!loading)
-				foreach (var go in Subtree(root).Where(x => x.activeInHierarchy).ToList())
-					foreach (var c in go.components.ToList()) Activate(c);
+			if (!loading) ActivateAll(Subtree(root));
 			return map[original];
 		}
 
@@ -270,16 +270,15 @@ namespace UnityEngine
 			loading = true;
 			try { builders[index](); }
 			finally { loading = false; }
-			foreach (var go in SceneObjects().Where(g => g.activeInHierarchy).ToList())
-				foreach (var c in go.components.ToList()) Activate(c);
+			ActivateAll(SceneObjects());
 		}
 
 		static List<T> Live<T>() where T : Behaviour { return all.OfType<T>().Where(b => b.live).ToList(); }
 
-		static void Call(string message, bool needsStart = true)
+		static void Call(string message)
 		{
 			foreach (var b in Live<MonoBehaviour>())
-				if (b.live && (b.started || !needsStart)) Send(b, message);
+				if (b.live && b.started) Send(b, message);
 		}
 
 		static void ResumeCoroutines(bool endOfFrame)
