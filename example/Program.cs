@@ -87,10 +87,10 @@ public static class Program
 			switch (words[0])
 			{
 				case "click":
-					var parts = arg.Split(' ');
-					int index = parts.Length > 1 && int.TryParse(parts[^1], out var n) ? n : 0;
-					var name = index > 0 || parts.Length > 1 && int.TryParse(parts[^1], out _) ? string.Join(" ", parts.Take(parts.Length - 1)) : arg;
-					if (!Click(name, index)) Console.WriteLine("No usable button " + arg);
+					var space = arg.LastIndexOf(' ');
+					int index = 0;
+					var indexed = space > 0 && int.TryParse(arg.Substring(space + 1), out index);
+					if (!Click(indexed ? arg.Substring(0, space) : arg, index)) Console.WriteLine("No usable button " + arg);
 					EngineHost.RunFrame();
 					break;
 				case "press":
