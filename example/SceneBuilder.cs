@@ -323,12 +323,12 @@ public static class SceneBuilder
 		main.screenLocations = Hidden(ls.gameObject);
 		ls.money = Label("Money", ls.transform);
 		ls.locationName = Label("LocationName", ls.transform);
-		ls.locationPrice = Label("LocationPrice", ls.transform);
 		ls.locationUnavailable = Obj("Unavailable", ls.transform, typeof(Text));
 		ls.locationUnavailable.GetComponent<Text>().text = "UNAVAILABLE";
+		ls.locationPrice = Label("LocationPrice", ls.locationUnavailable.transform);
 		ls.btnPrev = Btn("PrevLocation", ls.transform, ls.PrevLocation).gameObject;
 		ls.btnNext = Btn("NextLocation", ls.transform, ls.NextLocation).gameObject;
-		Btn("Buy", ls.transform, ls.BuyLocation);
+		Btn("Buy", ls.locationUnavailable.transform, ls.BuyLocation);
 		Btn("Back", ls.transform, ls.BackToFighters);
 		Btn("ToDifficulty", ls.transform, ls.ToDifficulty);
 		ls.blinker = Blinker(ls.transform, ls.LocationChange).gameObject;

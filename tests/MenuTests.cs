@@ -185,6 +185,8 @@ public class MenuTests
 		Assert.Equal(100, Game.Money);
 		Assert.False(Game.Shown("Unavailable"));
 		Assert.Equal(1, LocationsManager.Instance.selectedLocation);
+		Assert.False(Game.Click("Buy"));
+		Assert.Equal(100, Game.Money);
 		Step("NextLocation");
 		Step("NextLocation");
 		Assert.Equal("Arena", Game.Text("LocationName"));
