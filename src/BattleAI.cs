@@ -465,6 +465,7 @@ public class BattleAI : MonoBehaviour
         // Stops the AI loop, stance timers and any step in progress.
         anim.speed = stopAnim ? 0 : 1;
         StopAllCoroutines();
+        moveRoutine = null;
     }
 
     public void OnAnimDeath()
@@ -544,11 +545,10 @@ public class BattleAI : MonoBehaviour
                 yield break;
             }
 
-            // Mathf.Lerp clamps t to 1. With initialStateTime 0 and length 0.9, the divisor is
-            // 0.3: normalizedTime 0.15 gives half a step, and 0.3 gives the full step, held until
-            // Idle.
+            // Mathf.Lerp clamps t to 1. With initialStateTime 0 the divisor is 1/3: normalizedTime
+            // 1/6 gives half a step, and 1/3 gives the full step, held until Idle.
             transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, Mathf.Lerp(startZ, startZ + direction * stepDirection * BattleManager.Instance.stepDistance,
-                (currentState.normalizedTime - initialStateTime) / ((currentState.length - initialStateTime) / 3f)));
+                (currentState.normalizedTime - initialStateTime) / ((1f - initialStateTime) / 3f)));
             yield return new WaitForEndOfFrame();
         }
         // Reached only when the animation returns to Idle, so the manager records the finished
@@ -642,6 +642,8 @@ public class BattleAI : MonoBehaviour
                         case AiProcess.Start:
                         {
                             yield return new WaitForSeconds(0.5f);
+                            // A hit during the wait holds the choice until the Hit animation is over.
+                            yield return new WaitWhile(() => isHit);
                             if (BattleManager.Instance.AreWeInTheSameStance())
                             {
                                 // Both fighters share a stance, so only an attack or a block makes
@@ -730,6 +732,8 @@ public class BattleAI : MonoBehaviour
                         case AiProcess.Attack:
                         {
                             yield return new WaitForSeconds(0.5f);
+                            // A hit during the wait holds the choice until the Hit animation is over.
+                            yield return new WaitWhile(() => isHit);
                             if (setup.toStanceResponseAfterAttack > Random.Range(0, 100))
                             {
                                 currentAiProcess = AiProcess.Start;

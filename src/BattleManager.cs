@@ -372,6 +372,9 @@ public class BattleManager : MonoBehaviour {
 
     public void DisableAllButtons() {
         SetAllButtonsLockState(false);
+        // A block held while the controls were hidden never gets its release, so its press is
+        // dropped here.
+        blockDown = false;
 
         if(lockerButtons != null) {
             StopCoroutine(lockerButtons);
@@ -392,10 +395,11 @@ public class BattleManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Accumulates frame time until sec has passed, then unlocks. The counter is reset only when
-    /// the wait completes.
+    /// Accumulates frame time until sec has passed, then unlocks. The counter starts from zero for
+    /// each lock, so an interrupted lock leaves no time behind.
     /// </summary>
     IEnumerator LockAllButtons(float sec) {
+        allButtonsDisabledTime = 0;
         yield return new WaitForEndOfFrame();
 
         do {
@@ -875,7 +879,7 @@ public class BattleManager : MonoBehaviour {
             int deathVersion = Random.Range(0, 2);
             BattleAI.Instance.Die("Death" + deathVersion, true);
         }
-        BattleAI.Instance.Break(false);
+        BattleP1.Instance.Break(false);
     }
 
     /// <summary>

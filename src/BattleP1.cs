@@ -468,6 +468,7 @@ public class BattleP1 : MonoBehaviour
 	public void Break(bool stopAnim = false) {
 		anim.speed = stopAnim ? 0 : 1;
 		StopAllCoroutines ();
+		moveRoutine = null;
 	}
 
 	public void OnAnimDeath() {
@@ -548,7 +549,7 @@ public class BattleP1 : MonoBehaviour
 			//normalizedTime make sure no FPS latency lol
 			transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y,
 				Mathf.Lerp (startZ, startZ + direction * stepDirection * BattleManager.Instance.stepDistance,
-					(currentState.normalizedTime - initialStateTime) / ((currentState.length - initialStateTime) / 3.5f))); 
+					(currentState.normalizedTime - initialStateTime) / ((1f - initialStateTime) / 3.5f))); 
 			yield return new WaitForEndOfFrame (); //the only thing preventing infinite loop during the play of "ATK or block animation"
 		}
 

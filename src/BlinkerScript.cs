@@ -31,8 +31,7 @@ public class BlinkerScript : MonoBehaviour
     }
     void Start()
     {
-        // A near-zero blink time skips the fade: the callback runs at once, the object hides, and
-        // Update does nothing.
+        // A near-zero blink time skips the fade: the callback runs at once and the object hides.
         if (totalBlinkTime < 0.001f)
         {
             if (functionToCall != null)
@@ -49,8 +48,10 @@ public class BlinkerScript : MonoBehaviour
     {
         
 
+        // Start runs only on the first enable, so a later enable skips the fade here.
         if (totalBlinkTime < 0.001f)
         {
+            Start();
             return;
         }
 

@@ -34,6 +34,7 @@ public class CanvasLoading : MonoBehaviour
 	void OnDestroy()
 	{
 		GBNHZinit.RemoveOnLoadListener (OnLoad);
+		LANRIDOREventManager.RemoveEventListener (LANRIDOREvent.CLOUD_LOADED, OnCloudLoad);
 	}
 
 	private void OnLoad(bool ok)

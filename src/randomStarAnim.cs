@@ -25,9 +25,6 @@ public class randomStarAnim : MonoBehaviour
             if (!anim.enabled)
             {
                 anim.enabled = true;
-            } else {
-                // Once running, the id is re-rolled every frame.
-                anim.SetInteger("id", Random.Range(0, 6));
             }
         }
     }

@@ -116,6 +116,27 @@ public class BattleTests
 		Assert.False(Game.Shown("EnemyNormal") || Game.Shown("EnemyUpper"));
 		Assert.True(In(BattleP1.Instance, "Idle"));
 		Assert.Equal(0.525f, Game.Fill("HealthFillAI"), 3);
+		Assert.True(Game.Click("StanceUpper"));
+		Game.Wait(0.2f);
+		BattleManager.Instance.PlayerGetHit(false);
+		Until(() => Usable("StanceNormal"));
+		Assert.True(Game.Click("StanceNormal"));
+		Game.Wait(0.3f);
+		Assert.False(Usable("AttackHeavy"));
+	}
+
+	[Fact]
+	public void EnemyHitWhileDecidingActsOnlyOnceRecovered()
+	{
+		ToFight(Cloud("", Aggressive));
+		var ai = BattleAI.Instance;
+		Game.Click("AttackStandart");
+		Until(() => In(ai, "Hit"));
+		for (; In(ai, "Hit"); EngineHost.RunFrame())
+		{
+			Assert.False(ai.GetAnimator().GetBool("ATK Standart") || ai.GetAnimator().GetBool("ATK Heavy"));
+			Assert.Equal(1f, Game.Fill("StaminaFillAI"));
+		}
 	}
 
 	[Fact]
@@ -174,6 +195,7 @@ public class BattleTests
 		ToFight(Cloud("normalAttack_damageValue,1000;roundTime,6", Mirror));
 		Game.Click("AttackStandart");
 		Assert.Equal("K.O.", TextOf("AlertBreak"));
+		Until(() => BattleAI.Instance.transform.localPosition.z != Game.Find("PosAI").transform.localPosition.z, 1);
 		Assert.Equal("Ben WINS", TextOf("AlertRoundResult"));
 		Assert.True(Game.Shown("WinsP1Mark"));
 		Assert.Equal("ROUND 2", TextOf("AlertReady"));
@@ -183,11 +205,16 @@ public class BattleTests
 		Game.Wait(0.1f);
 		Assert.Equal(1f, Game.Fill("HealthFillAI"));
 		Assert.Equal("6", Game.Text("RoundTime"));
+		Assert.True(Program.Pointer("Block", true));
 		Assert.Equal("TIME OUT", TextOf("AlertBreak"));
 		Assert.Equal("DRAW", TextOf("AlertRoundResult"));
 		Assert.Equal("ROUND 3", TextOf("AlertReady"));
 		Assert.True(Game.Shown("WinsP1Mark"));
 		Assert.False(Game.Shown("WinsAIMark") || Game.Shown("EndBattle"));
+		Until(() => Usable("AttackStandart"));
+		Assert.True(Program.Pointer("Block", true));
+		Assert.False(Usable("AttackStandart"));
+		Program.Pointer("Block", false);
 		Until(() => Usable("AttackStandart"));
 		Game.Click("AttackStandart");
 		Assert.Equal("Ben WINS", TextOf("AlertRoundResult"));

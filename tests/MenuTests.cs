@@ -187,6 +187,7 @@ public class MenuTests
 		Assert.Equal(1, LocationsManager.Instance.selectedLocation);
 		Assert.False(Game.Click("Buy"));
 		Assert.Equal(100, Game.Money);
+		Object.FindObjectOfType<ScreenLocations>().blinker.GetComponent<BlinkerScript>().totalBlinkTime = 0;
 		Step("NextLocation");
 		Step("NextLocation");
 		Assert.Equal("Arena", Game.Text("LocationName"));
@@ -267,6 +268,9 @@ public class MenuTests
 		Game.Click("Star3");
 		Assert.True(Game.Shown("StarOn3"));
 		Assert.False(Game.Shown("StarOn4"));
+		var star = Game.Find("StarOn3").GetComponent<Animator>();
+		Assert.Single(Enumerable.Range(0, 60).Select(_ => { EngineHost.RunFrame(); return star.GetInteger("id"); }).Distinct());
+		Assert.True(star.enabled);
 		Assert.Contains("OpenURL: mailto:feedback08@mail.example?subject=Sword Fight&body=I rate this game at 3", Game.Log.ToString());
 		Game.Click("Star4");
 		Assert.True(Game.Shown("StarOn4"));
