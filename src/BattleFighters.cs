@@ -28,9 +28,9 @@ public class BattleFighters : MonoBehaviour {
 	}
 
 	public void CreateAI(GameObject prefab) {
-		GameObject p1 = Instantiate (prefab, transform, false);
-		p1.transform.localPosition = posAI.localPosition;
-		p1.transform.localRotation = posAI.localRotation;
-		p1.AddComponent<BattleAI> ();
+		GameObject ai = Instantiate (prefab, transform, false);
+		ai.transform.localPosition = posAI.localPosition;
+		ai.transform.localRotation = posAI.localRotation;
+		ai.AddComponent<BattleAI> ();
 	}
 }

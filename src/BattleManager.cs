@@ -428,41 +428,41 @@ public class BattleManager : MonoBehaviour {
     /// Passing true makes every button interactable and false disables them, skipping the one
     /// passed as except. Dodge stays off whenever the player cannot step back, whatever the flag.
     /// </summary>
-    private void SetAllButtonsLockState(bool isLocked, Button except=null) {
-        if (!isLocked && lockerButtons != null) {
+    private void SetAllButtonsLockState(bool interactable, Button except=null) {
+        if (!interactable && lockerButtons != null) {
             StopCoroutine(lockerButtons);
         }
 
-        if (isLocked) {
+        if (interactable) {
             BattleP1.Instance.dodgeActive = false;
         }
 
         if (btnStanceUpper != except) {
-            btnStanceUpper.interactable = isLocked;
+            btnStanceUpper.interactable = interactable;
         }
 
         if (btnStanceNormal != except) {
-            btnStanceNormal.interactable = isLocked;
+            btnStanceNormal.interactable = interactable;
         }
 
         if (btnStanceLower != except) {
-            btnStanceLower.interactable = isLocked;
+            btnStanceLower.interactable = interactable;
         }
 
         if (btnAttackHeavy != except) {
-            btnAttackHeavy.interactable = isLocked;
+            btnAttackHeavy.interactable = interactable;
         }
 
         if (btnAttackStandart != except) {
-            btnAttackStandart.interactable = isLocked;
+            btnAttackStandart.interactable = interactable;
         }
 
         if (btnBlock != except) {
-            btnBlock.interactable = isLocked;
+            btnBlock.interactable = interactable;
         }
 
         if (btnDodge != except) {
-            btnDodge.interactable = isLocked;
+            btnDodge.interactable = interactable;
         }
 
         if (!CanMove(-1, -1)) {
@@ -552,21 +552,21 @@ public class BattleManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// A false roundHasBeenLost ends the round with the AI's knockout. Otherwise only sparks are
+    /// A false stillAlive ends the round with the AI's knockout. Otherwise only sparks are
     /// shown.
     /// </summary>
     public void EnemyBreakBlock(bool isHeavy) {
-        bool roundHasBeenLost;
+        bool stillAlive;
 
         ResourcesManager.Instance.ProcessBlockForAI(
             BattleP1.Instance.currentStance,
             isHeavy,
-            out roundHasBeenLost
+            out stillAlive
             );
 
         BattleAI.Instance.AiBreakBlock();
 
-        if (roundHasBeenLost) {
+        if (stillAlive) {
             BattleP1.Instance.effects.EmitSparks();
             BattleAI.Instance.effects.EmitSparks();
         } else {
@@ -575,16 +575,16 @@ public class BattleManager : MonoBehaviour {
     }
 
     public void PlayerBreakBlock(bool isHeavy) {
-        bool roundHasBeenLost;
+        bool stillAlive;
 
         ResourcesManager.Instance.ProcessBlockForP1(
             BattleAI.Instance.currentStance,
             isHeavy,
-            out roundHasBeenLost);
+            out stillAlive);
 
         BattleP1.Instance.OnBreakBlock();
 
-        if (roundHasBeenLost) {
+        if (stillAlive) {
             BattleP1.Instance.effects.EmitSparks();
             BattleAI.Instance.effects.EmitSparks();
         } else {
@@ -600,15 +600,15 @@ public class BattleManager : MonoBehaviour {
             return;
         }
 
-        bool roundHasBeenLost;
+        bool stillAlive;
 
         ResourcesManager.Instance.ApplyDamageToAI(
             BattleP1.Instance.currentStance,
             heavy,
-            out roundHasBeenLost);
+            out stillAlive);
 
         // Hit reaction
-        if (roundHasBeenLost) {
+        if (stillAlive) {
             BattleAI.Instance.GetHit();
         }
 
@@ -619,26 +619,26 @@ public class BattleManager : MonoBehaviour {
             BattleAI.Instance.effects.EmitLotOfBlood();
         }
 
-        if(!roundHasBeenLost) {
+        if(!stillAlive) {
             DeathAI();
         }
     }
 
     /// <summary>
-    /// When roundHasBeenLost comes back true the player only plays a hit reaction and the fight
+    /// When stillAlive comes back true the player only plays a hit reaction and the fight
     /// goes on. When it comes back false the round ends with the player's knockout. Blood is
     /// emitted in both cases.
     /// </summary>
     public void PlayerGetHit(bool heavy) {
-        bool roundHasBeenLost;
+        bool stillAlive;
 
         ResourcesManager.Instance.ApplyDamageToP1(
             BattleAI.Instance.currentStance,
             heavy,
-            out roundHasBeenLost);
+            out stillAlive);
 
         // Hit reaction
-        if (roundHasBeenLost) {
+        if (stillAlive) {
             BattleP1.Instance.GetHit();
         }
 
@@ -649,7 +649,7 @@ public class BattleManager : MonoBehaviour {
             BattleP1.Instance.effects.EmitLotOfBlood();
         }
 
-        if(!roundHasBeenLost) {
+        if(!stillAlive) {
             DeathP1();
         }
     }

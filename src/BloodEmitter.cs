@@ -8,9 +8,9 @@ public class BloodEmitter : MonoBehaviour {
     /// elsewhere.
     /// </summary>
     public void Emit() {
-        foreach (ParticleEmitter a in emitters)
+        foreach (ParticleEmitter emitter in emitters)
         {
-            ParticleEmitter newEmitter = (ParticleEmitter)Instantiate(a, transform, false);
+            ParticleEmitter newEmitter = (ParticleEmitter)Instantiate(emitter, transform, false);
             newEmitter.Emit();
         }
     }

@@ -16,12 +16,12 @@ public class FightersManager : MonoBehaviour
     public Fighter[] ownedFighters;
     Fighter         enemyFighter;
     public int      selectedFighter;
-    int _dFighter;
+    int _displayedFighter;
     /// <summary>
     /// Setting this also makes MenuFighters show that fighter, so every assignment refreshes the
     /// menu.
     /// </summary>
-    public int      displayedFighter { get { return _dFighter; } set { _dFighter = value; MenuFighters.Instance.ShowFighter( value); } }
+    public int      displayedFighter { get { return _displayedFighter; } set { _displayedFighter = value; MenuFighters.Instance.ShowFighter( value); } }
 
     bool            onlineStatsSetupLoaded;
     bool            onlineFightersSetupLoaded;

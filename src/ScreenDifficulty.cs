@@ -22,15 +22,15 @@ public class ScreenDifficulty : MonoBehaviour {
     void OnEnable()
     {
         // Every time the screen opens, the selection resets to the recommended difficulty.
-        var recomended = FightersManager.Instance.GetRecommendedEnemyDifficulty();
-        selectedDifficulty = recomended;
+        var recommended = FightersManager.Instance.GetRecommendedEnemyDifficulty();
+        selectedDifficulty = recommended;
         // dvs is filled only here, so ChooseDifficulty depends on this having run first.
         dvs = groupDifficulty.GetComponentsInChildren<DifficultyView>();
         foreach (var dv in dvs)
         {
             // The recommended mark stays put; only the selection highlight follows
             // ChooseDifficulty.
-            dv.recommended.SetActive(dv.thisDifficulty == recomended);
+            dv.recommended.SetActive(dv.thisDifficulty == recommended);
             dv.SetSelected(dv.thisDifficulty == selectedDifficulty);
         }
 		enemyLevel.text = "LEVEL " + selectedDifficulty;

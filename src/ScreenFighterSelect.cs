@@ -92,82 +92,82 @@ public class ScreenFighterSelect : MonoBehaviour {
     }
 
     public void PrevFighter() {
-        var fImgrInst = FightersManager.Instance;
-        var prevFighter = fImgrInst.displayedFighter - 1;
+        var fightersManager = FightersManager.Instance;
+        var prevFighter = fightersManager.displayedFighter - 1;
         // Below index 0 it wraps to the last fighter.
-        fImgrInst.displayedFighter = prevFighter >= 0 ? prevFighter : fImgrInst.fightersBase.Length - 1;
-        txtFightersName1.text = fImgrInst.fightersBase[fImgrInst.displayedFighter].myName.ToString();
-        txtFightersDescription.text = fImgrInst.fightersBase[fImgrInst.displayedFighter].myDescription.ToString();
-        demoStats.DisplayStats(fImgrInst.displayedFighter);
+        fightersManager.displayedFighter = prevFighter >= 0 ? prevFighter : fightersManager.fightersBase.Length - 1;
+        txtFightersName1.text = fightersManager.fightersBase[fightersManager.displayedFighter].myName.ToString();
+        txtFightersDescription.text = fightersManager.fightersBase[fightersManager.displayedFighter].myDescription.ToString();
+        demoStats.DisplayStats(fightersManager.displayedFighter);
         // Exactly one of badge, select button or hire group is shown: the selected fighter, an
         // owned one, or an unowned one.
-        fighterSelected.SetActive(fImgrInst.displayedFighter == fImgrInst.selectedFighter);
+        fighterSelected.SetActive(fightersManager.displayedFighter == fightersManager.selectedFighter);
         btnSelectFighter.SetActive(
-            fImgrInst.displayedFighter != fImgrInst.selectedFighter && fImgrInst.ownedFighters[fImgrInst.displayedFighter]
+            fightersManager.displayedFighter != fightersManager.selectedFighter && fightersManager.ownedFighters[fightersManager.displayedFighter]
         );
         groupHireFighter.SetActive(
-            fImgrInst.displayedFighter != fImgrInst.selectedFighter && !fImgrInst.ownedFighters[fImgrInst.displayedFighter]
+            fightersManager.displayedFighter != fightersManager.selectedFighter && !fightersManager.ownedFighters[fightersManager.displayedFighter]
         );
-        txtCostFighter.text = fImgrInst.fightersBase[fImgrInst.displayedFighter].price.ToString();
+        txtCostFighter.text = fightersManager.fightersBase[fightersManager.displayedFighter].price.ToString();
     }
 
     public void NextFighter () {
-        var fImgrInst = FightersManager.Instance;
-        var nextFighter = fImgrInst.displayedFighter + 1;
+        var fightersManager = FightersManager.Instance;
+        var nextFighter = fightersManager.displayedFighter + 1;
         // Past the last fighter it wraps to 0.
-        fImgrInst.displayedFighter = nextFighter < fImgrInst.fightersBase.Length ? nextFighter : 0;
-        txtFightersName1.text = fImgrInst.fightersBase[fImgrInst.displayedFighter].myName.ToString();
-        txtFightersDescription.text = fImgrInst.fightersBase[fImgrInst.displayedFighter].myDescription.ToString();
-        demoStats.DisplayStats(fImgrInst.displayedFighter);
-        fighterSelected.SetActive(fImgrInst.displayedFighter == fImgrInst.selectedFighter);
+        fightersManager.displayedFighter = nextFighter < fightersManager.fightersBase.Length ? nextFighter : 0;
+        txtFightersName1.text = fightersManager.fightersBase[fightersManager.displayedFighter].myName.ToString();
+        txtFightersDescription.text = fightersManager.fightersBase[fightersManager.displayedFighter].myDescription.ToString();
+        demoStats.DisplayStats(fightersManager.displayedFighter);
+        fighterSelected.SetActive(fightersManager.displayedFighter == fightersManager.selectedFighter);
         btnSelectFighter.SetActive(
-            fImgrInst.displayedFighter != fImgrInst.selectedFighter && fImgrInst.ownedFighters[fImgrInst.displayedFighter]
+            fightersManager.displayedFighter != fightersManager.selectedFighter && fightersManager.ownedFighters[fightersManager.displayedFighter]
         );
         groupHireFighter.SetActive(
-            fImgrInst.displayedFighter != fImgrInst.selectedFighter && !fImgrInst.ownedFighters[fImgrInst.displayedFighter]
+            fightersManager.displayedFighter != fightersManager.selectedFighter && !fightersManager.ownedFighters[fightersManager.displayedFighter]
         );
-        txtCostFighter.text = fImgrInst.fightersBase[fImgrInst.displayedFighter].price.ToString();
+        txtCostFighter.text = fightersManager.fightersBase[fightersManager.displayedFighter].price.ToString();
     }
 
     public void SelectDisplayedFighter() {
-        var fImgrInst = FightersManager.Instance;
-        fImgrInst.selectedFighter = fImgrInst.displayedFighter;
+        var fightersManager = FightersManager.Instance;
+        fightersManager.selectedFighter = fightersManager.displayedFighter;
         fighterSelected.SetActive(true);
         btnSelectFighter.SetActive(false);
         groupHireFighter.SetActive(false);
     }
 
     public void OnHireBtnPress() {
-        var fImgrInst = FightersManager.Instance;
-        var mMgrInst = MainManager.Instance;
+        var fightersManager = FightersManager.Instance;
+        var mainManager = MainManager.Instance;
         // A price equal to the player's money is allowed. When money is short, nothing is logged
         // or charged.
-        if (mMgrInst.money < fImgrInst.fightersBase[fImgrInst.displayedFighter].price) {
+        if (mainManager.money < fightersManager.fightersBase[fightersManager.displayedFighter].price) {
             return;
         }
 
-        LANRIDORFlurry.Instance.pSetEventKeyVal("Player Bought", fImgrInst.fightersBase[fImgrInst.displayedFighter].myName);
-        mMgrInst.money -= fImgrInst.fightersBase[fImgrInst.displayedFighter].price;
+        LANRIDORFlurry.Instance.pSetEventKeyVal("Player Bought", fightersManager.fightersBase[fightersManager.displayedFighter].myName);
+        mainManager.money -= fightersManager.fightersBase[fightersManager.displayedFighter].price;
         // Ownership is granted first, then the hired fighter becomes the selected one.
-        fImgrInst.OwnFighter(fImgrInst.displayedFighter);
+        fightersManager.OwnFighter(fightersManager.displayedFighter);
         SelectDisplayedFighter();
     }
 
     public void UpgradeStat(int index) {
-        var oStat = customizableStats.statsArray[index];
+        var statView = customizableStats.statsArray[index];
         // enoughMoney comes from the last DisplayStats call and is false at level 10, so this also
         // blocks upgrades past the cap.
-        if (!oStat.enoughMoney) {
+        if (!statView.enoughMoney) {
             return;
         }
 
         EVLATO.GBNHZshow.Instance.Show("upgrade");
-        var fImgrInst = FightersManager.Instance;
-        var mMgrInst = MainManager.Instance;
-        Fighter fighter = fImgrInst.ownedFighters[fImgrInst.selectedFighter];
+        var fightersManager = FightersManager.Instance;
+        var mainManager = MainManager.Instance;
+        Fighter fighter = fightersManager.ownedFighters[fightersManager.selectedFighter];
         // Cost is read at the current level before incrementing, so level 3 pays
         // statCosts[index][3] and becomes 4.
-        mMgrInst.money -= fImgrInst.statCosts[index][fighter.myStats[index]];
+        mainManager.money -= fightersManager.statCosts[index][fighter.myStats[index]];
         fighter.myStats[index]++;
 
         LANRIDORFlurry.Instance.pSetEventNameKeyVal(
@@ -177,7 +177,7 @@ public class ScreenFighterSelect : MonoBehaviour {
         );
 
         // Saved per fighter under "Fighter_<index>_stats".
-        PlayerPrefs.SetInt("Fighter_" + fImgrInst.selectedFighter + "_stats", (int)fighter.myStats);
+        PlayerPrefs.SetInt("Fighter_" + fightersManager.selectedFighter + "_stats", (int)fighter.myStats);
     }
 
     public void BackToMM() {

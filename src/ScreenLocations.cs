@@ -25,22 +25,22 @@ public class ScreenLocations : MonoBehaviour {
     }
 
     public void LocationChange() {
-        var lImgrInst = LocationsManager.Instance;
+        var locationsManager = LocationsManager.Instance;
 
-        locationName.text = lImgrInst.locations[lImgrInst.displayedLocation].name;
-        locationPrice.text = lImgrInst.locations[lImgrInst.displayedLocation].price.ToString();
+        locationName.text = locationsManager.locations[locationsManager.displayedLocation].name;
+        locationPrice.text = locationsManager.locations[locationsManager.displayedLocation].price.ToString();
 
         // Buttons hide at either end, so Prev and Next never step outside the array; there is no
         // wrap-around.
-        btnPrev.SetActive(lImgrInst.displayedLocation > 0);
-        btnNext.SetActive(lImgrInst.displayedLocation + 1 < lImgrInst.locations.Length);
-        locationUnavailable.SetActive(!lImgrInst.ownedLocations[lImgrInst.displayedLocation]);
+        btnPrev.SetActive(locationsManager.displayedLocation > 0);
+        btnNext.SetActive(locationsManager.displayedLocation + 1 < locationsManager.locations.Length);
+        locationUnavailable.SetActive(!locationsManager.ownedLocations[locationsManager.displayedLocation]);
 
-        lImgrInst.SwitchToDisplayed();
+        locationsManager.SwitchToDisplayed();
         // Only an owned location becomes selected. Viewing an unowned one keeps the previous
         // choice.
-        if (lImgrInst.ownedLocations[lImgrInst.displayedLocation]) {
-            lImgrInst.selectedLocation = lImgrInst.displayedLocation;
+        if (locationsManager.ownedLocations[locationsManager.displayedLocation]) {
+            locationsManager.selectedLocation = locationsManager.displayedLocation;
         }
     }
 
@@ -62,15 +62,15 @@ public class ScreenLocations : MonoBehaviour {
     }
 
     public void BuyLocation() {
-        var lImgrInst = LocationsManager.Instance;
-        var mMgrInst = MainManager.Instance;
-        if (mMgrInst.money < lImgrInst.locations[lImgrInst.displayedLocation].price) {
+        var locationsManager = LocationsManager.Instance;
+        var mainManager = MainManager.Instance;
+        if (mainManager.money < locationsManager.locations[locationsManager.displayedLocation].price) {
             return;
         }
 
-        LANRIDORFlurry.Instance.pSetEventKeyVal("Buy Location N", lImgrInst.displayedLocation.ToString());
-        mMgrInst.money -= lImgrInst.locations[lImgrInst.displayedLocation].price;
-        lImgrInst.OwnDisplayed();
+        LANRIDORFlurry.Instance.pSetEventKeyVal("Buy Location N", locationsManager.displayedLocation.ToString());
+        mainManager.money -= locationsManager.locations[locationsManager.displayedLocation].price;
+        locationsManager.OwnDisplayed();
         // Re-run so the bought location becomes selected and the unavailable marker hides.
         LocationChange();
     }

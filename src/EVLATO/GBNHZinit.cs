@@ -331,8 +331,8 @@ namespace EVLATO
                 if (LANRIDORCloud.LANRIDORCloud.HasSheet(cloudAdsId, "shop_skills") && LANRIDORCloud.LANRIDORCloud.HasSheet(cloudAdsId, "shop_characters"))
                 {
                     // Blank cells read as 0.
-                    LANRIDORShopBalance.Instance.InitSkillsBalnce(LANRIDORCloud.LANRIDORCloud.ReadSheetTable<int>(id, "shop_skills", 0));
-                    LANRIDORShopBalance.Instance.InitCharactersBalnce(LANRIDORCloud.LANRIDORCloud.ReadSheetTable<int>(id, "shop_characters", 0));
+                    LANRIDORShopBalance.Instance.InitSkillsBalance(LANRIDORCloud.LANRIDORCloud.ReadSheetTable<int>(id, "shop_skills", 0));
+                    LANRIDORShopBalance.Instance.InitCharactersBalance(LANRIDORCloud.LANRIDORCloud.ReadSheetTable<int>(id, "shop_characters", 0));
                 }
                 else
                 {
@@ -421,7 +421,7 @@ namespace EVLATO
         {
             if (success == true)
             {
-                bool findBundle = false;
+                bool bundleFound = false;
                 MainParams[] data = LANRIDORCloud.LANRIDORCloud.ReadSheet<MainParams>(cloudId, "mainparams");
                 if (data != null)
                 {
@@ -433,13 +433,13 @@ namespace EVLATO
                             hasYoutube = main.youtube != 0;
                             hasCrosspromo = main.crosspromo != 0;
                             Debug.Log("<b><color=blue>Таблица кнопок Crosspromo и Youtube загружена</color></b>");
-                            findBundle = true;
+                            bundleFound = true;
                             break;
                         }
                     }
                 }
 
-                if (!findBundle)
+                if (!bundleFound)
                 {
                     Debug.LogError("Bundle " + Application.bundleIdentifier + " не найден в таблице");
                 }

@@ -13,11 +13,11 @@ namespace MivoNor
         public GameObject btn2;
         public GameObject btnY;
         public GameObject btnX;
-        bool b;
+        bool anyMenuOpen;
 
         void Update()
         {
-            b = false;
+            anyMenuOpen = false;
             // Null entries are skipped; an empty array counts as no menu open.
             foreach (var item in menu)
             {
@@ -25,11 +25,11 @@ namespace MivoNor
                 {
                     if (item.activeSelf == true)
                     {
-                        b = true;
+                        anyMenuOpen = true;
                     }
                 }
             }
-            if (b == true)
+            if (anyMenuOpen == true)
             {
                 // The activeSelf checks avoid calling SetActive every frame.
                 if (btn1.activeSelf == false) btn1.SetActive(true);

@@ -6,7 +6,7 @@ using System.Linq;
 namespace BraroLia.LANRIDORShop
 {
     /// <summary>
-    /// Singleton holding the balance tables. IsInited turns true only in InitCharactersBalnce.
+    /// Singleton holding the balance tables. IsInited turns true only in InitCharactersBalance.
     /// </summary>
     public class LANRIDORShopBalance
     {
@@ -47,7 +47,7 @@ namespace BraroLia.LANRIDORShop
 
         public List<SkillBalance> skills;
 
-        public void InitSkillsBalnce(SheetTable<int> balance)
+        public void InitSkillsBalance(SheetTable<int> balance)
         {
             skills = new List<SkillBalance>();
             foreach (var sRowName in balance.rowNames)
@@ -58,7 +58,7 @@ namespace BraroLia.LANRIDORShop
 
         public List<CharacterBalance> characters;
 
-        public void InitCharactersBalnce(SheetTable<int> balance)
+        public void InitCharactersBalance(SheetTable<int> balance)
         {
             characters = new List<CharacterBalance>();
             foreach (var sRowName in balance.rowNames)
@@ -77,7 +77,7 @@ namespace BraroLia.LANRIDORShop
 
         /// <summary>
         /// Level 0 or below returns baseValue, 1..Count returns values[level - 1], and anything
-        /// higher returns 0. With 5 values, level 3 returns values[2]. Needs InitSkillsBalnce
+        /// higher returns 0. With 5 values, level 3 returns values[2]. Needs InitSkillsBalance
         /// first, or skills is null.
         /// </summary>
         public int GetSkillValue(string skillName, int level)
