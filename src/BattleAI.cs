@@ -30,7 +30,7 @@ public class BattleAI : MonoBehaviour
     public BattleEffects effects;
     public bool isHit;
     private AiSetup setup;
-    public BattleAI.AiProcess currentAiProcess;
+    public AiProcess currentAiProcess;
     public bool readyForAction;
     private bool isAlive;
     private bool isFemale;
@@ -96,7 +96,7 @@ public class BattleAI : MonoBehaviour
 
     public void StartAlgorithm()
     {
-        currentAiProcess = BattleAI.AiProcess.Start;
+        currentAiProcess = AiProcess.Start;
         readyForAction = true;
         anim.speed = 1f;
         StartCoroutine(AiAlgorithm());
@@ -137,9 +137,9 @@ public class BattleAI : MonoBehaviour
         {
             anim.SetBool("DODGE", false);
         }
-            // While waiting for the player to settle, all later handling is skipped, including
-            // stance switches.
-            if (mustEnableControlsWhenPlayerIsIdle)
+        // While waiting for the player to settle, all later handling is skipped, including
+        // stance switches.
+        if (mustEnableControlsWhenPlayerIsIdle)
         {
             if (playerIsIdle)
             {

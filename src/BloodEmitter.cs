@@ -10,7 +10,7 @@ public class BloodEmitter : MonoBehaviour {
     public void Emit() {
         foreach (ParticleEmitter emitter in emitters)
         {
-            ParticleEmitter newEmitter = (ParticleEmitter)Instantiate(emitter, transform, false);
+            ParticleEmitter newEmitter = Instantiate(emitter, transform, false);
             newEmitter.Emit();
         }
     }

@@ -10,7 +10,6 @@ public class CameraIntro : MonoBehaviour
 	Vector3 axis;
 
 	float progress;
-	float angle;
 	public float speed;
 
 	void OnEnable()

@@ -13,7 +13,7 @@ public class OneStatView : MonoBehaviour
     /// <summary>
     /// Semi-transparent grey marks a cost that can't be paid now: maxed stat or too little gold.
     /// </summary>
-    private readonly Color transparent = (Color32) new Color32(170, 170, 170, 170);
+    private readonly Color transparent = new Color32(170, 170, 170, 170);
 
     private Text txtUpgradeCost;
 

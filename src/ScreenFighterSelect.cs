@@ -96,8 +96,8 @@ public class ScreenFighterSelect : MonoBehaviour {
         var prevFighter = fightersManager.displayedFighter - 1;
         // Below index 0 it wraps to the last fighter.
         fightersManager.displayedFighter = prevFighter >= 0 ? prevFighter : fightersManager.fightersBase.Length - 1;
-        txtFightersName1.text = fightersManager.fightersBase[fightersManager.displayedFighter].myName.ToString();
-        txtFightersDescription.text = fightersManager.fightersBase[fightersManager.displayedFighter].myDescription.ToString();
+        txtFightersName1.text = fightersManager.fightersBase[fightersManager.displayedFighter].myName;
+        txtFightersDescription.text = fightersManager.fightersBase[fightersManager.displayedFighter].myDescription;
         demoStats.DisplayStats(fightersManager.displayedFighter);
         // Exactly one of badge, select button or hire group is shown: the selected fighter, an
         // owned one, or an unowned one.
@@ -116,8 +116,8 @@ public class ScreenFighterSelect : MonoBehaviour {
         var nextFighter = fightersManager.displayedFighter + 1;
         // Past the last fighter it wraps to 0.
         fightersManager.displayedFighter = nextFighter < fightersManager.fightersBase.Length ? nextFighter : 0;
-        txtFightersName1.text = fightersManager.fightersBase[fightersManager.displayedFighter].myName.ToString();
-        txtFightersDescription.text = fightersManager.fightersBase[fightersManager.displayedFighter].myDescription.ToString();
+        txtFightersName1.text = fightersManager.fightersBase[fightersManager.displayedFighter].myName;
+        txtFightersDescription.text = fightersManager.fightersBase[fightersManager.displayedFighter].myDescription;
         demoStats.DisplayStats(fightersManager.displayedFighter);
         fighterSelected.SetActive(fightersManager.displayedFighter == fightersManager.selectedFighter);
         btnSelectFighter.SetActive(

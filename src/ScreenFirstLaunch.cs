@@ -34,8 +34,8 @@ public class ScreenFirstLaunch : MonoBehaviour {
         if (txtDescription == null) {
             txtDescription = fighterDescription.GetComponentInChildren<Text>();
         }
-        txtName.text = FightersManager.Instance.fightersBase[0].myName.ToString();
-        txtDescription.text = FightersManager.Instance.fightersBase[0].myDescription.ToString();
+        txtName.text = FightersManager.Instance.fightersBase[0].myName;
+        txtDescription.text = FightersManager.Instance.fightersBase[0].myDescription;
 	}
 
     public void ShowNewFighter() {
@@ -43,8 +43,8 @@ public class ScreenFirstLaunch : MonoBehaviour {
         FightersManager.Instance.displayedFighter = newFighterIndex;
         LocationsManager.Instance.displayedLocation = locationForFighter[FightersManager.Instance.displayedFighter];
         LocationsManager.Instance.SwitchToDisplayed();
-        txtName.text = FightersManager.Instance.fightersBase[FightersManager.Instance.displayedFighter].myName.ToString();
-        txtDescription.text = FightersManager.Instance.fightersBase[FightersManager.Instance.displayedFighter].myDescription.ToString();
+        txtName.text = FightersManager.Instance.fightersBase[FightersManager.Instance.displayedFighter].myName;
+        txtDescription.text = FightersManager.Instance.fightersBase[FightersManager.Instance.displayedFighter].myDescription;
     }
 
     public void PrevFighter() {

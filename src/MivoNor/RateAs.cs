@@ -29,9 +29,7 @@ namespace MivoNor
         /// </summary>
         private string GetEmail()
         {
-            string companyName = string.Empty;
-            companyName = Application.companyName;
-            companyName = companyName.ToLower().Trim();
+            string companyName = Application.companyName.ToLower().Trim();
             switch (companyName)
             {
                 case "dorsatix":
@@ -143,8 +141,7 @@ namespace MivoNor
                 starsOn[i].SetActive(false);
                 starsOff[i].SetActive(true);
             }
-            if (Application.companyName != "ValnoNix"
-                && Application.companyName != "ValnoNix")
+            if (Application.companyName != "ValnoNix")
             {
                 // Ratings below 4 open a pre-filled feedback e-mail with the score. Ratings of 4
                 // and 5 open the store page.

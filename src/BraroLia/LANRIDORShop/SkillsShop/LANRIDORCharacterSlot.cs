@@ -31,7 +31,7 @@ namespace BraroLia.LANRIDORShop.SkillsShop {
             // The cost label uses varCost as its key; Show fills that variable with the cost.
             costText.TextKey = character.varCost;
             // A missing key reads as 0, so the character counts as not bought.
-            isBought = PlayerPrefs.GetInt(character.varHasCharacter) == 0 ? false : true;
+            isBought = PlayerPrefs.GetInt(character.varHasCharacter) != 0;
             buttonBuyItem.SetActive(!isBought);
         }
 
